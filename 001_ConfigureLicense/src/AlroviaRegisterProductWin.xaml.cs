@@ -39,7 +39,7 @@ namespace ConfigureLicense
         {
             InitializeComponent();
             
-            AlroViaLicenses.LicenseManager.SetProductType(ProductType.InDesign);
+            AlroViaLicenses.LicenseManager.SetProductType(ProductType.INDESIGN);
 
             textBox1.MaxLength = 5;
             textBox2.MaxLength = 5;

@@ -32,7 +32,7 @@ namespace ConfigureLicense
         public RegisterProduct()
         {
             InitializeComponent();
-            LicenseManager.SetProductType(ProductType.InDesign);
+            LicenseManager.SetProductType(ProductType.INDESIGN);
             
             kPart1.MaxLength = 5;
             kPart2.MaxLength = 5;

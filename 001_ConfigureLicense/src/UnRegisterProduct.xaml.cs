@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Threading;
 using System.Windows;
 using Common;
-using MetaDesignLicenses;
+using AlroViaLicenses;
 
 namespace ConfigureLicense
 {
@@ -25,7 +25,7 @@ namespace ConfigureLicense
         public UnRegisterProduct()
         {
             InitializeComponent();
-            LicenseManager.SetProductType(ProductType.ADOVIEW);
+            LicenseManager.SetProductType(ProductType.INDESIGN);
             // Captured on the constructing thread, which must be the UI thread; UnRegister uses it
             // to get back onto the UI, and the value is null elsewhere.
             this._synchronizationContext = SynchronizationContext.Current; 

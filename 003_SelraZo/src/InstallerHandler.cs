@@ -1,4 +1,5 @@
 using AlroViaLicenses;
+using LicenseManager = AlroViaLicenses.LicenseManager;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -22,7 +23,7 @@ namespace SelraZo
         {
             InitializeComponent();
             // The product type is set before any licence call made by this class.
-            LicenseManager.SetProductType(Common.ProductType.DamaAdoView);
+            LicenseManager.SetProductType(Common.ProductType.INDESIGN);
         }
 
         protected override void Dispose(bool disposing)
@@ -125,11 +126,11 @@ namespace SelraZo
 
         private bool UnRegisterProduct()
         {
-            // Defaults to true, so only a permanent licence is released and other modes count as
+            // Defaults to true, so only a registered licence is released and other modes count as
             // success.
             bool bSuccess = true;
 
-            if (LicenseManager.ProductLicense.mode == LicenseMode.Permanent)
+            if (LicenseManager.ProductLicense.mode == LicenseMode.Registered)
             {
                 bSuccess = LicenseManager.UnRegisterProduct();
             }

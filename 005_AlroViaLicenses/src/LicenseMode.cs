@@ -1,0 +1,10 @@
+namespace AlroViaLicenses
+{
+    public enum LicenseMode
+    {
+        Evaluation = 0,
+        EvaluationExpired,
+        Registered,
+        Transferred
+    }
+}
