@@ -15,7 +15,7 @@ namespace AlroViaLicenses
     /// </summary>
     public class LicenseManagerBase
     {
-        public const int TrialDays = 7;
+        private const int TrialDays = 7;
         private const string FirstInstallPath = @"SOFTWARE\Microsoft\Preview";
         private const string LicensePath = @"SOFTWARE\AlroVia\Licenses\";
 
