@@ -1,4 +1,5 @@
 using System;
+using AlroViaLicenses;
 using Microsoft.Win32;
 
 namespace Tests
@@ -18,10 +19,7 @@ namespace Tests
 
         public static object Get(string path, string name)
         {
-            using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(path))
-            {
-                return registryKey == null ? null : registryKey.GetValue(name);
-            }
+            return SystemManager.GetRegistrySubKeyValue(path, name);
         }
 
         public static void Set(string path, string name, object value)

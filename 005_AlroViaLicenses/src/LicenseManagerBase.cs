@@ -21,6 +21,11 @@ namespace AlroViaLicenses
 
         public static ProductLicense ProductLicense { get; private set; }
 
+        private static string SavedLicensePath
+        {
+            get { return LicensePath + ProductLicense.CLSID; }
+        }
+
         /// <summary>
         /// Loads the product's saved mode and key; with nothing saved the licence is an evaluation
         /// with no key.
@@ -28,10 +33,10 @@ namespace AlroViaLicenses
         public static void SetProductType(ProductType productType)
         {
             ProductLicense = new ProductLicense(productType);
-            object savedMode = SystemManager.GetRegistrySubKeyValue(LicensePath + ProductLicense.CLSID, "Mode");
+            object savedMode = SystemManager.GetRegistrySubKeyValue(SavedLicensePath, "Mode");
             LicenseMode mode;
             ProductLicense.mode = savedMode != null && Enum.TryParse(savedMode.ToString(), out mode) ? mode : LicenseMode.Evaluation;
-            ProductLicense.Key = (string)SystemManager.GetRegistrySubKeyValue(LicensePath + ProductLicense.CLSID, "Key");
+            ProductLicense.Key = (string)SystemManager.GetRegistrySubKeyValue(SavedLicensePath, "Key");
         }
 
         /// <summary>
@@ -67,8 +72,8 @@ namespace AlroViaLicenses
 
         public static void SaveLicense()
         {
-            SystemManager.ADDRegistrySubKeyValue(LicensePath + ProductLicense.CLSID, "Mode", ProductLicense.mode.ToString());
-            SystemManager.ADDRegistrySubKeyValue(LicensePath + ProductLicense.CLSID, "Key", ProductLicense.Key ?? string.Empty);
+            SystemManager.ADDRegistrySubKeyValue(SavedLicensePath, "Mode", ProductLicense.mode.ToString());
+            SystemManager.ADDRegistrySubKeyValue(SavedLicensePath, "Key", ProductLicense.Key ?? string.Empty);
         }
 
         public static bool RegisterProduct()
