@@ -1,5 +1,6 @@
 using System;
 using AlroViaLicenses;
+using Common;
 using Microsoft.Win32;
 
 namespace Tests
@@ -9,9 +10,9 @@ namespace Tests
     /// </summary>
     public abstract class RegistryValues : IDisposable
     {
-        public const string CLSID = "5526581e-06f9-44b5-97b8-02d978331b14";
+        public static readonly string CLSID = new Product(ProductType.INDESIGN).CLSID;
         public const string FirstInstallPath = @"SOFTWARE\Microsoft\Preview";
-        public const string LicensePath = @"SOFTWARE\AlroVia\Licenses\" + CLSID;
+        public static readonly string LicensePath = @"SOFTWARE\AlroVia\Licenses\" + CLSID;
 
         private readonly object firstInstall = Get(FirstInstallPath, CLSID);
         private readonly object mode = Get(LicensePath, "Mode");
