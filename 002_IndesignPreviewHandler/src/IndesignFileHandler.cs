@@ -121,11 +121,11 @@ namespace IndesignPreviewHandler
        
         /// <summary>
         /// For an .idml package the path is swapped for the extracted metadata XML before the
-        /// toolkit opens it, so the size reported later is that of the extracted XML, not the
-        /// package.
+        /// toolkit opens it; the name and size reported later are still those of the document.
         /// </summary>
         private void ReadIndesignFileSettings(string filePath)
         {
+            string documentPath = filePath;
             CheckforIndesignCompressedFile(ref filePath);
 
             // Both toolkit halves must initialise; if either fails, nothing is read and the lists
@@ -150,7 +150,7 @@ namespace IndesignPreviewHandler
                                 indesignFileInfo = GetFileInfo(xmpCore);
                                 // Must run after GetFileInfo, because it writes into the object
                                 // GetFileInfo just created.
-                                SetFileNameAndSize(filePath);
+                                SetFileNameAndSize(documentPath);
                             }
                         }
                         catch (Exception)
@@ -204,9 +204,8 @@ namespace IndesignPreviewHandler
         }
 
         /// <summary>
-        /// Copies META-INF/metadata.xml out of the zip into XMPfile. Returns true whenever the
-        /// archive can be read, even when that entry is missing, in which case no output file is
-        /// written.
+        /// Copies META-INF/metadata.xml out of the zip into XMPfile. Returns true only when that
+        /// entry was found and written.
         /// </summary>
         private bool UnzipXMPDATA(string filePath, string XMPfile)
         {
@@ -245,7 +244,7 @@ namespace IndesignPreviewHandler
                         }
                     }                   
                 }
-                flag = true;
+                flag = File.Exists(XMPfile);
             }
             catch (Exception)
             {
@@ -571,10 +570,12 @@ namespace IndesignPreviewHandler
                             if (alllinks == null) { alllinks = new IndesignFileLinks(); }
                             if (PropName.Contains("lastURL"))
                             {
-                                // The Uri constructor throws on a relative or malformed lastURL,
-                                // which clears every link.
-                                Uri localUri = new Uri(PropValue);
-                                alllinks.LocalPath = localUri.LocalPath;
+                                // A relative or malformed lastURL leaves this link's LocalPath unset.
+                                Uri localUri;
+                                if (Uri.TryCreate(PropValue, UriKind.Absolute, out localUri))
+                                {
+                                    alllinks.LocalPath = localUri.LocalPath;
+                                }
                             }
                             if (PropName.Contains("instanceID"))
                             {
