@@ -87,7 +87,7 @@ namespace IndesignPreviewHandler
         /// Shared by all instances so that only one document at a time goes through the XMP
         /// toolkit's process-wide Initialize and Terminate calls.
         /// </summary>
-        static object xmlDllLock = new object();
+        static object xmpDllLock = new object();
         
         /// <summary>
         /// Swallows every failure, so after a bad file the lists are simply empty rather than an
@@ -97,7 +97,7 @@ namespace IndesignPreviewHandler
         {
             try
             {
-                lock (xmlDllLock)
+                lock (xmpDllLock)
                 {
                     ReadIndesignFileSettings(filePath);
                 }
@@ -179,14 +179,14 @@ namespace IndesignPreviewHandler
                 if (fileInfo.Extension.Equals(".idml", StringComparison.OrdinalIgnoreCase))
                 {
                     string pathToInternetCache = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache);
-                    string pathforCustomGenratedXML = System.IO.Path.Combine(pathToInternetCache, "ADOVIEW");
+                    string pathforCustomGeneratedXML = System.IO.Path.Combine(pathToInternetCache, "ADOVIEW");
                     // Directory.CreateDirectory does nothing when the folder already exists, so
                     // creating it again is harmless.
                     if (!Directory.Exists("ADOVIEW"))
                     {
-                        Directory.CreateDirectory(pathforCustomGenratedXML);
+                        Directory.CreateDirectory(pathforCustomGeneratedXML);
                     }
-                    string outputFileName = System.IO.Path.Combine(pathforCustomGenratedXML, "idmlXMPTemp.xml");
+                    string outputFileName = System.IO.Path.Combine(pathforCustomGeneratedXML, "idmlXMPTemp.xml");
                     // The temporary file has a fixed name and is overwritten on every load.
                     if (File.Exists(outputFileName))
                     {
@@ -278,8 +278,8 @@ namespace IndesignPreviewHandler
                     FullView thumb = null;
                     // PropName holds the child's full path here, so this iterator walks the fields
                     // of that one item.
-                    XmpIterator xmpItertor = new XmpIterator(xmpCore, xapNS, PropName, 0);
-                    while (xmpItertor.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                    XmpIterator xmpIterator = new XmpIterator(xmpCore, xapNS, PropName, 0);
+                    while (xmpIterator.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                     {
                         if (thumb == null)
                         {
@@ -335,7 +335,7 @@ namespace IndesignPreviewHandler
         /// </summary>
         private List<IndesignFileFont> GetAllFont(XmpCore xmpCore)
         {
-            List<IndesignFileFont> font = new List<IndesignFileFont>();
+            List<IndesignFileFont> fonts = new List<IndesignFileFont>();
             try
             {
                 if (xmpCore != null)
@@ -343,60 +343,60 @@ namespace IndesignPreviewHandler
                     string SchemaNS, PropName, PropValue;
                     PropertyFlags PropOptions;
 
-                    XmpIterator xmpItertor_font = new XmpIterator(xmpCore, xmpTPg, "Fonts", IteratorMode.IterateChildren);
-                    while (xmpItertor_font.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                    XmpIterator xmpIterator_font = new XmpIterator(xmpCore, xmpTPg, "Fonts", IteratorMode.IterateChildren);
+                    while (xmpIterator_font.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                     {
-                        IndesignFileFont fonts=null;
-                        XmpIterator xmpFontItertor_fill = new XmpIterator(xmpCore, xmpTPg, PropName, 0);
-                        while (xmpFontItertor_fill.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                        IndesignFileFont font=null;
+                        XmpIterator xmpFontIterator_fill = new XmpIterator(xmpCore, xmpTPg, PropName, 0);
+                        while (xmpFontIterator_fill.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                         {
-                            if (fonts == null)
+                            if (font == null)
                             {
-                                fonts = new IndesignFileFont();
+                                font = new IndesignFileFont();
                             }
 
                             // The first fontName wins; later matches on the same font are ignored.
-                            if (PropName.Contains("fontName") && fonts.fontName == null)
+                            if (PropName.Contains("fontName") && font.fontName == null)
                             {
-                                fonts.fontName = PropValue;
+                                font.fontName = PropValue;
                             }
                             if (PropName.Contains("fontFamily"))
                             {
-                                fonts.fontFamily = PropValue;
+                                font.fontFamily = PropValue;
                             }
                             if (PropName.Contains("fontFace"))
                             {
-                                fonts.fontFace = PropValue;
+                                font.fontFace = PropValue;
                             }
                             if (PropName.Contains("fontType"))
                             {
-                                fonts.fontType = PropValue;
+                                font.fontType = PropValue;
                             }
                             if (PropName.Contains("versionString"))
                             {
-                                fonts.versionString = PropValue;
+                                font.versionString = PropValue;
                             }
                             if (PropName.Contains("composite"))
                             {
-                                fonts.composite = PropValue;
+                                font.composite = PropValue;
                             }
                             if (PropName.Contains("fontFileName"))
                             {
-                                fonts.fontFileName = PropValue;
+                                font.fontFileName = PropValue;
                             }
                         }
-                        if (fonts != null)
+                        if (font != null)
                         {
-                            font.Add(fonts);
+                            fonts.Add(font);
                         }
                     }
                 }
             }
             catch (Exception)
             {
-                font.Clear();
+                fonts.Clear();
             }
-            return font;
+            return fonts;
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace IndesignPreviewHandler
         /// </summary>
         private List<IndesignFileColor> GetAllColor(XmpCore xmpCore)
         {
-            List<IndesignFileColor> color = new List<IndesignFileColor>();
+            List<IndesignFileColor> colors = new List<IndesignFileColor>();
             try
             {
                 if (xmpCore != null)
@@ -412,37 +412,37 @@ namespace IndesignPreviewHandler
                     string SchemaNS, PropName, PropValue;
                     PropertyFlags PropOptions;
 
-                    XmpIterator xmpItertor_font = new XmpIterator(xmpCore, xmpTPg, "Colorants", IteratorMode.IterateChildren);
-                    while (xmpItertor_font.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                    XmpIterator xmpIterator_color = new XmpIterator(xmpCore, xmpTPg, "Colorants", IteratorMode.IterateChildren);
+                    while (xmpIterator_color.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                     {
-                        IndesignFileColor colors = null;
-                        XmpIterator xmpColorItertor_fill = new XmpIterator(xmpCore, xmpTPg, PropName, 0);
-                        while (xmpColorItertor_fill.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                        IndesignFileColor color = null;
+                        XmpIterator xmpColorIterator_fill = new XmpIterator(xmpCore, xmpTPg, PropName, 0);
+                        while (xmpColorIterator_fill.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                         {
-                            if (colors == null) { colors = new IndesignFileColor(); }
+                            if (color == null) { color = new IndesignFileColor(); }
                             if (PropName.Contains("swatchName"))
                             {
-                                colors.swatchName = PropValue;
+                                color.swatchName = PropValue;
                             }
                             // The substring test also matches longer names that contain "mode".
                             if (PropName.Contains("mode"))
                             {
                                 if (PropValue.Equals("RGB", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    colors.mode = ColorMode.RGB;
+                                    color.mode = ColorMode.RGB;
                                 }
                                 else if (PropValue.Equals("CMYK", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    colors.mode = ColorMode.CMYK;
+                                    color.mode = ColorMode.CMYK;
                                 }
                                 else
                                 {
-                                    colors.mode = ColorMode.OTHER;
+                                    color.mode = ColorMode.OTHER;
                                 }
                             }
                             if (PropName.Contains("type"))
                             {
-                                colors.type = PropValue;
+                                color.type = PropValue;
                             }
                             // A value that does not parse leaves the channel at 0 instead of
                             // throwing.
@@ -450,51 +450,51 @@ namespace IndesignPreviewHandler
                             if (PropName.Contains("cyan"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.cyan = colorValue;
+                                color.cyan = colorValue;
                             }
                             if (PropName.Contains("magenta"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.magenta = colorValue;
+                                color.magenta = colorValue;
                             }
                             if (PropName.Contains("yellow"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.yellow = colorValue;
+                                color.yellow = colorValue;
                             }
                             if (PropName.Contains("black"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.black = colorValue;
+                                color.black = colorValue;
                             }
                             if (PropName.Contains("red"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.red = colorValue;
+                                color.red = colorValue;
                             }
                             if (PropName.Contains("green"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.green = colorValue;
+                                color.green = colorValue;
                             }
                             if (PropName.Contains("blue"))
                             {
                                 float.TryParse(PropValue, out colorValue);
-                                colors.blue = colorValue;
+                                color.blue = colorValue;
                             }
                         }
-                        if (colors != null)
+                        if (color != null)
                         {
-                            color.Add(colors);
+                            colors.Add(color);
                         }
                     }
                 }
             }
             catch (Exception)
             {
-                color.Clear();
+                colors.Clear();
             }
-            return color;
+            return colors;
         }
 
         /// <summary>
@@ -514,8 +514,8 @@ namespace IndesignPreviewHandler
                     string[] names = { "CreateDate", "CreatorTool", "MetadataDate", "ModifyDate" };
                     foreach (var nameValue in names)
                     {
-                        XmpIterator xmpDocItertor = new XmpIterator(xmpCore, xapNS, nameValue, IteratorMode.IterateSchema);
-                        while (xmpDocItertor.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                        XmpIterator xmpDocIterator = new XmpIterator(xmpCore, xapNS, nameValue, IteratorMode.IterateSchema);
+                        while (xmpDocIterator.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                         {
                             if (fileInformation == null)
                             {
@@ -560,51 +560,51 @@ namespace IndesignPreviewHandler
                 {
                     string SchemaNS, PropName, PropValue;
                     PropertyFlags PropOptions;
-                    XmpIterator xmpItertor_alllinks = new XmpIterator(xmpCore, xmpMM, "Manifest", IteratorMode.IterateChildren);
-                    while (xmpItertor_alllinks.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                    XmpIterator xmpIterator_alllinks = new XmpIterator(xmpCore, xmpMM, "Manifest", IteratorMode.IterateChildren);
+                    while (xmpIterator_alllinks.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                     {
-                        IndesignFileLinks alllinks = null;
-                        XmpIterator xmpItertor_full = new XmpIterator(xmpCore, xmpMM, PropName, 0);
-                        while (xmpItertor_full.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
+                        IndesignFileLinks link = null;
+                        XmpIterator xmpIterator_full = new XmpIterator(xmpCore, xmpMM, PropName, 0);
+                        while (xmpIterator_full.Next(out SchemaNS, out PropName, out PropValue, out PropOptions))
                         {
-                            if (alllinks == null) { alllinks = new IndesignFileLinks(); }
+                            if (link == null) { link = new IndesignFileLinks(); }
                             if (PropName.Contains("lastURL"))
                             {
                                 // A relative or malformed lastURL leaves this link's LocalPath unset.
                                 Uri localUri;
                                 if (Uri.TryCreate(PropValue, UriKind.Absolute, out localUri))
                                 {
-                                    alllinks.LocalPath = localUri.LocalPath;
+                                    link.LocalPath = localUri.LocalPath;
                                 }
                             }
                             if (PropName.Contains("instanceID"))
                             {
-                                alllinks.instanceID = PropValue;
+                                link.instanceID = PropValue;
                             }
                             if (PropName.Contains("linkForm"))
                             {
-                                alllinks.linkForm = PropValue;
+                                link.linkForm = PropValue;
                             }
                             if (PropName.Contains("documentID"))
                             {
-                                alllinks.documentID = PropValue;
+                                link.documentID = PropValue;
                             }
                             if (PropName.Contains("placedResolutionUnit"))
                             {
-                                alllinks.placedResolutionUnit = PropValue;
+                                link.placedResolutionUnit = PropValue;
                             }
                             if (PropName.Contains("placedXResolution"))
                             {
-                                alllinks.placedXResolution = PropValue;
+                                link.placedXResolution = PropValue;
                             }
                             if (PropName.Contains("placedYResolution"))
                             {
-                                alllinks.placedYResolution = PropValue;
+                                link.placedYResolution = PropValue;
                             }
                         }
-                        if (alllinks != null)
+                        if (link != null)
                         {
-                            indesignfilelinks.Add(alllinks);
+                            indesignfilelinks.Add(link);
                         }
                     }
                 }
