@@ -49,8 +49,8 @@ namespace ConfigureLicense
 
             rdRegister.IsChecked = true;
 
-            lblBanner.Content = "ADOVIEW \n(Preview Handler for InDesign & InCopy document.)";
-            lblTrialExpired.Content = "ADOVIEW Trial Expired. Please buy a Licence to continue the use.";
+            lblBanner.Content = Constant.MSG_BANNER;
+            lblTrialExpired.Content = Constant.MSG_TRIALEXPIRED;
 
             // Must run on the UI thread; Register uses this context to return to it, and a null
             // value would fail there.
@@ -109,7 +109,7 @@ namespace ConfigureLicense
             // earlier branches ran.
             if (LicenseManager.ProductLicense.mode == LicenseMode.Registered)
             {
-                MessageBox.Show(this, "ADOVIEW for InDesign & InCopy document is already registered.", "ADOVIEW");
+                MessageBox.Show(this, "ADOVIEW for InDesign & InCopy document is already registered.", Constant.PRODUCTNAME);
                 this.Close();
             }
         }
@@ -239,7 +239,7 @@ namespace ConfigureLicense
             {
                 if (LicenseManager.TrialDaysLeft <= 0)
                 {
-                    MessageBox.Show(this, "ADOVIEW Trial Expired. Please buy a Licence to continue the use.", "ADOVIEW");
+                    MessageBox.Show(this, Constant.MSG_TRIALEXPIRED, Constant.PRODUCTNAME);
                 }
                 else
                 {
@@ -264,16 +264,16 @@ namespace ConfigureLicense
 
                 if (isRegistered == false)
                 {
-                    message = "Invalid Licence Key.";
+                    message = Constant.MSG_FAILEDTOREGISTER;
                 }
                 else
                 {
-                    message = "ADOVIEW has been successfully registered.";
+                    message = Constant.MSG_REGISTERSUCESSFUL;
                 }
             }
             else
             {
-                message = "ADOVIEW has failed to connect with its License server. Please make sure you are connected with Internet.";
+                message = Constant.MSG_NETWORKCONNFAILED;
             }
 
             // Send blocks until the UI thread handles the result, so isRegistered is set before
@@ -289,7 +289,7 @@ namespace ConfigureLicense
 
             if (args != null && args is string && !string.IsNullOrEmpty((string)args))
             {
-                MessageBox.Show(this, (string)args, "ADOVIEW");
+                MessageBox.Show(this, (string)args, Constant.PRODUCTNAME);
             }
 
             // On a failed registration the dialog stays open for another try; nothing is saved.
@@ -393,9 +393,9 @@ namespace ConfigureLicense
 
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
-            if (File.Exists("ADOVIEWHELP.pdf"))
+            if (File.Exists(Constant.HELPFILE))
             {
-                Process.Start("ADOVIEWHELP.pdf");
+                Process.Start(Constant.HELPFILE);
             }
             else
             {

@@ -136,12 +136,12 @@ namespace ConfigureLicense
                 if (isRegistered  == false)
                 {
                     LicenseManager.SetLicenseMode(LicenseMode.Evaluation);
-                    message = "Invalid Licence Key.";
+                    message = Constant.MSG_FAILEDTOREGISTER;
                 }               
             }
             else
             {
-                message = "ADOVIEW has failed to connect with its License server. Please make sure you are connected with Internet.";
+                message = Constant.MSG_NETWORKCONNFAILED;
             }
 
             // Send waits for the UI thread, so isRegistered is final before
@@ -162,14 +162,14 @@ namespace ConfigureLicense
 
             if (args != null && args is string && !string.IsNullOrEmpty((string)args))
             {
-                MessageBox.Show((string)args, "ADOVIEW");
+                MessageBox.Show((string)args, Constant.PRODUCTNAME);
             }
 
             // The license is saved only after a successful online check, so a failed attempt
             // leaves nothing stored.
             if (IsRegistered)
             {
-                registeredLabel.Content = "ADOVIEW has been successfully registered.";
+                registeredLabel.Content = Constant.MSG_REGISTERSUCESSFUL;
                 registerPanel.Visibility = Visibility.Collapsed;
                 btnRegister.IsEnabled = false;
                 registeredLabel.Visibility = Visibility.Visible;

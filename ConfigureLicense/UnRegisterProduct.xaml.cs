@@ -61,12 +61,12 @@ namespace ConfigureLicense
                 else
                 {
                     IsUnregistered = false;
-                    error = "Failed to unregister.";
+                    error = Constant.MSG_FAILEDTOUNREG;
                 }
             }
             else
             {
-                error = "ADOVIEW has failed to connect with its License server. Please make sure you are connected with Internet.";                
+                error = Constant.MSG_NETWORKCONNFAILED;                
             }
 
             // Send blocks this worker until the UI has been updated; an empty error means success.
@@ -82,7 +82,7 @@ namespace ConfigureLicense
             // An empty string means no message is shown.
             if (args != null && args is string && !string.IsNullOrEmpty((string)args))
             {
-                MessageBox.Show((string)args, "ADOVIEW");
+                MessageBox.Show((string)args, Constant.PRODUCTNAME);
             }
 
             if (this.IsUnregistered == true)
@@ -90,7 +90,7 @@ namespace ConfigureLicense
                 // OK stays disabled after success so the request cannot be repeated;
                 // ResetRegisterPopUp turns it back on.
                 btnOK.IsEnabled = false;
-                this.lblProductName.Content = "ADOVIEW has been successfully unregistered.";
+                this.lblProductName.Content = Constant.MSG_UNREGISTERSUCESSFUL;
             }
             else
             {
@@ -147,7 +147,7 @@ namespace ConfigureLicense
         public void ResetRegisterPopUp()
         {
             this.btnOK.IsEnabled = true;
-            this.ProductName = "Are you sure you want to unregister ADOVIEW? ";
+            this.ProductName = Constant.MSG_UNREGCONF;
         }
     }
 }

@@ -65,7 +65,7 @@ namespace SelraZo
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.ToString(), "ADOVIEW");
+                MessageBox.Show(ex.ToString(), Common.Constant.PRODUCTNAME);
             }
         }
 
@@ -84,7 +84,7 @@ namespace SelraZo
             catch (Exception ex)
             {
                 // Errors are shown and swallowed, so Install returns normally.
-                MessageBox.Show(ex.Message, "ADOVIEW");
+                MessageBox.Show(ex.Message, Common.Constant.PRODUCTNAME);
             }
         }
 
@@ -120,7 +120,7 @@ namespace SelraZo
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, "ADOVIEW");
+                MessageBox.Show(ex.Message, Common.Constant.PRODUCTNAME);
             }
         }
 
