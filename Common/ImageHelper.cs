@@ -12,8 +12,7 @@ namespace Common
         {
             // Throws FormatException when the text is not valid Base64; a null argument throws
             // rather than returning empty.
-            byte[] iparam = Convert.FromBase64String(propValue);
-            return iparam;
+            return Convert.FromBase64String(propValue);
         }
 
         /// <summary>

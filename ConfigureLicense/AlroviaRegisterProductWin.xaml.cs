@@ -382,13 +382,13 @@ namespace ConfigureLicense
             }
         }
 
-        private void EnableDisableText(bool p)
+        private void EnableDisableText(bool isEnabled)
         {
-            textBox1.IsEnabled = p;
-            textBox2.IsEnabled = p;
-            textBox3.IsEnabled = p;
-            textBox4.IsEnabled = p;
-            textBox5.IsEnabled = p;
+            textBox1.IsEnabled = isEnabled;
+            textBox2.IsEnabled = isEnabled;
+            textBox3.IsEnabled = isEnabled;
+            textBox4.IsEnabled = isEnabled;
+            textBox5.IsEnabled = isEnabled;
         }
 
         private void btnHelp_Click(object sender, RoutedEventArgs e)
